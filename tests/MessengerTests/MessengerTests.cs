@@ -41,24 +41,28 @@ namespace MessengerTests
         public void HostServesTwoClientsAndEndsOnEnter()
         {
             var processes = new List<Process>();
+            var outputs = new List<BlockingCollection<string>>();
             try
             {
                 var host = new BlockingCollection<string>();
+                outputs.Add(host);
                 processes.Add(Start("HostingApplication.exe", host));
                 Assert.Equal("Service is hosted, has the following endpoints, Hit <ENTER> to terminate", Next(host));
                 Assert.Equal("net.tcp://localhost:8000/Messenger/", Next(host));
                 foreach (var number in new[] { "1", "2" })
                 {
                     var client = new BlockingCollection<string>();
+                    outputs.Add(client);
                     processes.Add(Start("ClientApplication.exe " + number, client));
                     WaitFor(client, "of instance number Server Singleton,");
                     WaitFor(host, "of instance number " + number + ",");
                 }
-                processes.Reverse();
-                foreach (var process in processes)
+                for (int i = 0; i < processes.Count; i++)
                 {
-                    process.StandardInput.WriteLine();
-                    Assert.True(process.WaitForExit(10000), "still running after Enter");
+                    // the host is gone: each client prints the failed push and goes on
+                    if (i > 0) while (Next(outputs[i]).Contains("Server Singleton")) { }
+                    processes[i].StandardInput.WriteLine();
+                    Assert.True(processes[i].WaitForExit(10000), "still running after Enter");
                 }
             }
             finally

@@ -24,7 +24,7 @@ namespace ClientApplication
         {
             InstanceContext _context = new InstanceContext(this);
             _proxy = DuplexChannelFactory<IMessenger>.CreateChannel(_context, "DualChannel");
-            _timer = new System.Threading.Timer((x) => { WriteOnServer(); }, null, 1000, 3000);
+            _timer = new System.Threading.Timer((x) => { try { WriteOnServer(); } catch (Exception e) when (!(e is System.Threading.ThreadAbortException)) { Console.WriteLine(e.Message); } }, null, 1000, 3000);
             _instanceNumber = clientNumber;
         }
 
