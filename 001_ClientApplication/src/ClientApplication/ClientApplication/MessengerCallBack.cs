@@ -22,8 +22,8 @@ namespace ClientApplication
 
         public MessengerCallBack(string clientNumber)
         {
-            InstanceContext _context = new InstanceContext(this);
-            _proxy = DuplexChannelFactory<IMessenger>.CreateChannel(_context, "DualChannel");
+            InstanceContext context = new InstanceContext(this);
+            _proxy = DuplexChannelFactory<IMessenger>.CreateChannel(context, "DualChannel");
             _timer = new System.Threading.Timer((x) => { try { WriteOnServer(); } catch (Exception e) when (!(e is System.Threading.ThreadAbortException)) { Console.WriteLine(e.Message); } }, null, 1000, 3000);
             _instanceNumber = clientNumber;
         }
@@ -41,10 +41,10 @@ namespace ClientApplication
         /// <param name="message"></param>
         public void PullMessage(MessengerMessage message)
         {
-            ConsoleColor cr = Console.ForegroundColor;
+            ConsoleColor originalColor = Console.ForegroundColor;
             Console.ForegroundColor = ConsoleColor.Green;
             Console.WriteLine( message.Text);
-            Console.ForegroundColor = cr;
+            Console.ForegroundColor = originalColor;
         }
     }
 }
