@@ -32,7 +32,7 @@ namespace ClientApplication
         {
             System.IO.FileInfo f = new System.IO.FileInfo(System.Diagnostics.Process.GetCurrentProcess().MainModule.FileName);
 
-            int id = _proxy.PushMessage(new MessengerMessage() { ProcessName = f.Name, InstanceNumber = _instanceNumber, ThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId });
+            _proxy.PushMessage(new MessengerMessage() { ProcessName = f.Name, InstanceNumber = _instanceNumber, ThreadId = System.Threading.Thread.CurrentThread.ManagedThreadId });
         }
 
         /// <summary>
