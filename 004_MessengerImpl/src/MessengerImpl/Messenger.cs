@@ -39,8 +39,7 @@ namespace MessengerImpl {
 				Console.ForegroundColor = originalColor;
 			}
 
-			var mod = Process.GetCurrentProcess().MainModule;
-			var fi = new FileInfo(mod.FileName);
+			var fi = new FileInfo(Process.GetCurrentProcess().MainModule.FileName);
 			var m = new MessengerMessage();
 			m.ProcessName = fi.Name;
 			m.InstanceNumber = "Server Singleton";
